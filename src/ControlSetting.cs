@@ -1,0 +1,3 @@
+public class ControlSetting {
+	public static bool control_by_wheel = true;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class MScene : MonoBehaviour {
+	public MButton getButton (string name) {
+		return GameObject.Find (name).GetComponent <MButton>();
+	}
+}

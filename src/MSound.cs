@@ -1,0 +1,3 @@
+public class MSound {
+	public static float volume = 1;
+}
