@@ -19,6 +19,9 @@ public class InitCars : MonoBehaviour {
 	}
 	void Start () {
 		is_start=true;
+		foreach (CarBotAI bot in FindObjectsOfType<CarBotAI>()) {
+			SetRandomColor(bot.transform);
+		}
 	}
 	void SetRandomColor(Transform car){
 		Material m;

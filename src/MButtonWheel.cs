@@ -117,15 +117,7 @@ public class MButtonWheel : MUIComponent
 						}
 					}
 				}
-				if (touch.phase == TouchPhase.Canceled) {
-					GameObject button;
-					mapForTouch.TryGetValue (touch.fingerId, out button);
-					mapForTouch.Remove (touch.fingerId);
-					if (button != null) {
-						button.GetComponent <MButtonWheel>().OnTouchBegan ();
-					}
-				}
-				if (touch.phase == TouchPhase.Ended) {
+				if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled) {
 					GameObject button;
 					mapForTouch.TryGetValue (touch.fingerId, out button);
 					mapForTouch.Remove (touch.fingerId);
@@ -159,6 +151,7 @@ public class MButtonWheel : MUIComponent
 				RaycastHit2D h = Physics2D.Raycast (ray.origin, ray.direction);
 				if (h.collider != null) {
 					if (h.collider.gameObject == gameObject) {
+						touch_pos = Input.mousePosition;
 						OnTouchBegan ();
 						// Static, so the mouse-pressed wheel is shared across instances until
 						// release or drag-off.
@@ -170,6 +163,7 @@ public class MButtonWheel : MUIComponent
 				Ray ray = GameObject.Find ("UICamera").camera.ScreenPointToRay (Input.mousePosition);
 				RaycastHit2D h = Physics2D.Raycast (ray.origin, ray.direction);
 				if (h.collider != null && h.collider.gameObject == button) {
+					touch_pos = Input.mousePosition;
 					OnTouchMoved ();
 				} else {
 					button = null;
