@@ -333,7 +333,7 @@ namespace UnityEngine
 	}
 
 	public enum KeyCode { Space }
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Moved, Ended, Canceled }
 	public enum RuntimePlatform { WindowsEditor, Android }
 
 	public struct Touch
