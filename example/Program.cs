@@ -107,7 +107,7 @@ public static class Host
 		}
 	}
 
-	/// <summary>How far a wheel rolls in one turn a minute, a minute being 60 s.</summary>
+	/// <summary>The speed, in units a second, that one rpm of this wheel gives.</summary>
 	static float Turn (WheelCollider wheel)
 	{
 		return 2 * MathF.PI * wheel.radius / 60;
