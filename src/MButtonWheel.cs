@@ -125,8 +125,8 @@ public class MButtonWheel : MUIComponent
 						button.GetComponent <MButtonWheel>().OnTouchEnded ();
 					}
 				}
-				// A finger that slides onto another collider drops its mapping and starts the
-				// shrink-back. A finger over no collider changes nothing.
+				// A finger that slides onto another collider drops its mapping, lets go of the wheel
+				// and starts the shrink-back. A finger over no collider changes nothing.
 				if (touch.phase == TouchPhase.Moved) {
 					if (h.collider != null) {
 						GameObject button;
@@ -226,6 +226,7 @@ public class MButtonWheel : MUIComponent
 	}
 	
 	public void OnTouchCanceled () {
+		is_touch = false;
 		flagCancel = true;
 	}
 	

@@ -26,6 +26,7 @@ public class ParkMarker : MonoBehaviour {
 		if (FindObjectOfType <MSlider>().value <= 0f) {
 			complete = -1;
 			FindObjectOfType <Game>().Complete (false, 0);
+			return;
 		}
 		
 		t1 += Time.deltaTime;
@@ -33,6 +34,7 @@ public class ParkMarker : MonoBehaviour {
 			GameObject.Find ("CurrentLap").GetComponent <tk2dTextMesh>().text = "Time: " + "0";
 			complete = -1;
 			FindObjectOfType <Game>().Complete (false, 0);
+			return;
 		} else {
 			// The +1 makes the display start at 50 and show 1, not 0, during the last second.
 			GameObject.Find ("CurrentLap").GetComponent <tk2dTextMesh>().text = "Time: " + (int) (time_for_park - t1 + 1);

@@ -60,10 +60,18 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Wheel_CancelledTouchLetsGo_MouseDragTurns_DisabledTakesNoPress_EditorAxisTurns ()
+	public void Wheel_CancelledTouchOrDragOffLetsGo_MouseDragTurns_DisabledTakesNoPress_EditorAxisTurns ()
 	{
 		Host.Race ();
 		Drag ("touch 3", " began", " moved", " canceled", 90);
+		Run (1);
+		Assert.Equal (0, Wheel.angle_z);
+		Drag ("touch 3", " began", " moved", null, 90);
+		Do ("touch 3 moved 700 100", "touch 3 ended 700 100");
+		Run (1);
+		Assert.Equal (0, Wheel.angle_z);
+		Drag ("mouse", " down", " held", null, 90);
+		Do ("mouse held 700 100", "mouse up 700 100");
 		Run (1);
 		Assert.Equal (0, Wheel.angle_z);
 		Drag ("mouse", " down", " held", null, 90);
