@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// On-screen steering wheel. angle_z is the wheel's rotation in degrees, kept within
-/// ±angel_z_limit. It springs back toward zero whenever it is not held.
+/// ±angle_z_limit. It springs back toward zero whenever it is not held.
 /// </summary>
 public class MButtonWheel : MUIComponent
 {
@@ -19,7 +19,7 @@ public class MButtonWheel : MUIComponent
 	/// One and a half turns each way. PlayerControl divides angle_z by 540, so this limit maps to
 	/// full steering lock.
 	/// </summary>
-	public const float angel_z_limit = 540;
+	public const float angle_z_limit = 540;
 
 	public static GameObject button;
 
@@ -75,11 +75,11 @@ public class MButtonWheel : MUIComponent
 			}
 
 			// Clamp before applying the rotation so the transform never shows more than ±540.
-			if (angle_z > angel_z_limit) {
-				angle_z = angel_z_limit;
+			if (angle_z > angle_z_limit) {
+				angle_z = angle_z_limit;
 			}
-			if (angle_z < -angel_z_limit) {
-				angle_z = -angel_z_limit;
+			if (angle_z < -angle_z_limit) {
+				angle_z = -angle_z_limit;
 			}
 			transform.localEulerAngles = new Vector3 (0, 0, angle_z);
 			
@@ -103,7 +103,7 @@ public class MButtonWheel : MUIComponent
 		
 		// The mouse path below runs only in frames with no touches.
 		if (Input.touchCount != 0) {
-			foreach(Touch touch in UnityEngine.Input.touches ){
+			foreach(Touch touch in Input.touches ){
 				Ray ray = GameObject.Find ("UICamera").camera.ScreenPointToRay (touch.position);
 				RaycastHit2D h = Physics2D.Raycast (ray.origin, ray.direction);
 				if (touch.phase == TouchPhase.Began) {
@@ -197,19 +197,19 @@ public class MButtonWheel : MUIComponent
 	/// sign, no branch matches and the step is dropped.
 	/// </summary>
 	public void OnTouchMoved () {
-		Vector2 tmp = touch_pos_local;
+		Vector2 prev_touch_pos_local = touch_pos_local;
 
 		touch_pos_local = new Vector2 (Camera.main.WorldToScreenPoint (new Vector3 (x, y, 0)).x - touch_pos.x, Camera.main.WorldToScreenPoint (new Vector3 (x, y, 0)).y - touch_pos.y);
 
 
-		if ((tmp.x > 0 && touch_pos_local.x > 0 && (tmp.y < touch_pos_local.y)) || (tmp.x < 0 && touch_pos_local.x < 0 && (tmp.y > touch_pos_local.y))) {
-			angle_z += Vector2.Angle (tmp, touch_pos_local);
-		} else if ((tmp.x > 0 && touch_pos_local.x > 0 && (tmp.y > touch_pos_local.y)) || (tmp.x < 0 && touch_pos_local.x < 0 && (tmp.y < touch_pos_local.y))) {
-			angle_z -= Vector2.Angle (tmp, touch_pos_local);
-		} else if ((tmp.y > 0 && touch_pos_local.y > 0 && (tmp.x < touch_pos_local.x)) || (tmp.y < 0 && touch_pos_local.y < 0 && (tmp.x > touch_pos_local.x))) {
-			angle_z -= Vector2.Angle (tmp, touch_pos_local);
-		} else if ((tmp.y > 0 && touch_pos_local.y > 0 && (tmp.x > touch_pos_local.x)) || (tmp.y < 0 && touch_pos_local.y < 0 && (tmp.x < touch_pos_local.x))) {
-			angle_z += Vector2.Angle (tmp, touch_pos_local);
+		if ((prev_touch_pos_local.x > 0 && touch_pos_local.x > 0 && (prev_touch_pos_local.y < touch_pos_local.y)) || (prev_touch_pos_local.x < 0 && touch_pos_local.x < 0 && (prev_touch_pos_local.y > touch_pos_local.y))) {
+			angle_z += Vector2.Angle (prev_touch_pos_local, touch_pos_local);
+		} else if ((prev_touch_pos_local.x > 0 && touch_pos_local.x > 0 && (prev_touch_pos_local.y > touch_pos_local.y)) || (prev_touch_pos_local.x < 0 && touch_pos_local.x < 0 && (prev_touch_pos_local.y < touch_pos_local.y))) {
+			angle_z -= Vector2.Angle (prev_touch_pos_local, touch_pos_local);
+		} else if ((prev_touch_pos_local.y > 0 && touch_pos_local.y > 0 && (prev_touch_pos_local.x < touch_pos_local.x)) || (prev_touch_pos_local.y < 0 && touch_pos_local.y < 0 && (prev_touch_pos_local.x > touch_pos_local.x))) {
+			angle_z -= Vector2.Angle (prev_touch_pos_local, touch_pos_local);
+		} else if ((prev_touch_pos_local.y > 0 && touch_pos_local.y > 0 && (prev_touch_pos_local.x > touch_pos_local.x)) || (prev_touch_pos_local.y < 0 && touch_pos_local.y < 0 && (prev_touch_pos_local.x < touch_pos_local.x))) {
+			angle_z += Vector2.Angle (prev_touch_pos_local, touch_pos_local);
 		}
 
 	}
@@ -253,7 +253,7 @@ public class MButtonWheel : MUIComponent
 		}
 		set {
 			_enable = value;
-			Collider2D collider = GetComponent (typeof(Collider2D)) as Collider2D;
+			Collider2D collider = GetComponent <Collider2D>();
 			if (enable) {
 				alpha = 1;
 				collider.enabled = true;

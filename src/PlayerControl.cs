@@ -73,7 +73,7 @@ public class PlayerControl : MScene {
 		// The on-screen wheel overrides the buttons. angle_z 540 gives -1 and -270 gives 0.5, so
 		// the sign is flipped.
 		if (GameObject.Find ("MoveWheel") && GameObject.Find ("MoveWheel").activeSelf) {		
-			transform.GetComponent <MoveCar>().horizontal_axis = -GameObject.Find ("MoveWheel").GetComponent <MButtonWheel>().angle_z / 540f;
+			transform.GetComponent <MoveCar>().horizontal_axis = -GameObject.Find ("MoveWheel").GetComponent <MButtonWheel>().angle_z / MButtonWheel.angle_z_limit;
 		}
 		
 		// The accelerometer is applied last, so it overrides the wheel; its x value is clamped to

@@ -145,11 +145,6 @@ namespace UnityEngine
 		{
 			return gameObject.GetComponent<T> ();
 		}
-
-		public Component GetComponent (Type type)
-		{
-			return gameObject.components.Find (type.IsInstanceOfType);
-		}
 	}
 
 	public class Behaviour : Component
