@@ -36,7 +36,7 @@ public class MoveCar : MonoBehaviour {
 	private float bonus_interval = 5f;
 	
 	private float bonus_speed;
-	private float bit1;
+	private float t_bonus;
 	
 	private bool first_collision;
 
@@ -45,7 +45,7 @@ public class MoveCar : MonoBehaviour {
 	/// </summary>
 	static bool game_end = false;
 	void Start () {
-		bit1 = Random.value * bonus_interval;
+		t_bonus = Random.value * bonus_interval;
 		audio.Stop();
 		audio.PlayDelayed (Random.value);
 		game_end = false;
@@ -68,22 +68,22 @@ public class MoveCar : MonoBehaviour {
 		mySpring.damper=0f;
 		wc.suspensionSpring = mySpring;
 
-		WheelFrictionCurve myForwardFriction = new WheelFrictionCurve();
-		myForwardFriction.asymptoteValue = 1000f;
-		myForwardFriction.extremumValue = 6000f;
-		myForwardFriction.extremumSlip = 1f;
-		myForwardFriction.asymptoteSlip = 2f;
-		myForwardFriction.stiffness = 1f;
-		wc.forwardFriction = myForwardFriction;
+		WheelFrictionCurve myFriction = new WheelFrictionCurve();
+		myFriction.asymptoteValue = 1000f;
+		myFriction.extremumValue = 6000f;
+		myFriction.extremumSlip = 1f;
+		myFriction.asymptoteSlip = 2f;
+		myFriction.stiffness = 1f;
+		wc.forwardFriction = myFriction;
 
 		// WheelFrictionCurve is a struct, so forwardFriction already holds a copy and is not
 		// altered by these writes.
-		myForwardFriction.asymptoteValue = 500f;
-		myForwardFriction.extremumValue = 500f;
-		myForwardFriction.extremumSlip = 1f;
-		myForwardFriction.asymptoteSlip = 2f;
-		myForwardFriction.stiffness = 1f;
-		wc.sidewaysFriction = myForwardFriction;
+		myFriction.asymptoteValue = 500f;
+		myFriction.extremumValue = 500f;
+		myFriction.extremumSlip = 1f;
+		myFriction.asymptoteSlip = 2f;
+		myFriction.stiffness = 1f;
+		wc.sidewaysFriction = myFriction;
 
 	}
 	
@@ -129,8 +129,8 @@ public class MoveCar : MonoBehaviour {
 			}
 		}
 
-		foreach (CarBotAI move_car in FindObjectsOfType <CarBotAI>()) {
-			if (move_car.enabled && move_car.transform.GetComponent <MoveCar>().marks_summary >= player_marks) {
+		foreach (CarBotAI bot in FindObjectsOfType <CarBotAI>()) {
+			if (bot.enabled && bot.transform.GetComponent <MoveCar>().marks_summary >= player_marks) {
 				res++;
 			}
 		}
@@ -201,17 +201,17 @@ public class MoveCar : MonoBehaviour {
 		wheelBR.brakeTorque = breake_volume*200;
 		wheelFR.brakeTorque = breake_volume*200;
 		
-		bit1+=Time.fixedDeltaTime;
+		t_bonus+=Time.fixedDeltaTime;
 		// Every 5 s the current leader's rpm limit drops from 400 to 200. A random start phase
 		// spreads this check across cars.
-		if (bit1 > bonus_interval) {
+		if (t_bonus > bonus_interval) {
 			if (GetPlace () == 1) {
 				bonus_speed = -200f;
 			} else {
 				bonus_speed = 0f;
 			}
 			
-			bit1 = 0f;
+			t_bonus = 0f;
 		}
 		
 		float _speed = 50f;
