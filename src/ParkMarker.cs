@@ -10,7 +10,7 @@ public class ParkMarker : MonoBehaviour {
 	public float time_for_park = 50f;
 	
 	Transform player_car;
-	float t1;
+	float t_park;
 	
 	int complete = 0;
 	
@@ -29,15 +29,15 @@ public class ParkMarker : MonoBehaviour {
 			return;
 		}
 		
-		t1 += Time.deltaTime;
-		if (t1 > time_for_park) {
-			GameObject.Find ("CurrentLap").GetComponent <tk2dTextMesh>().text = "Time: " + "0";
+		t_park += Time.deltaTime;
+		if (t_park > time_for_park) {
+			GameObject.Find ("CurrentLap").GetComponent <tk2dTextMesh>().text = "Time: 0";
 			complete = -1;
 			FindObjectOfType <Game>().Complete (false, 0);
 			return;
 		} else {
 			// The +1 makes the display start at 50 and show 1, not 0, during the last second.
-			GameObject.Find ("CurrentLap").GetComponent <tk2dTextMesh>().text = "Time: " + (int) (time_for_park - t1 + 1);
+			GameObject.Find ("CurrentLap").GetComponent <tk2dTextMesh>().text = "Time: " + (int) (time_for_park - t_park + 1);
 		}
 		
 		// Parking succeeds only within mark_dist of the marker while slower than 0.5 units per

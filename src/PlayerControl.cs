@@ -5,9 +5,9 @@ using UnityEngine;
 /// ones.
 /// </summary>
 public class PlayerControl : MScene {
-	private bool is_acselerometr;
+	private bool is_accelerometer;
 	
-	private float horizo_axis_speed = 3;
+	private float horizontal_axis_speed = 3;
 	
 	void Start () {
 		Input.gyro.enabled = true;
@@ -45,26 +45,26 @@ public class PlayerControl : MScene {
 				transform.GetComponent <MoveCar>().breake_volume = 0;
 			}
 		}		
-		else if (horizo_axis_speed == 0) {
+		else if (horizontal_axis_speed == 0) {
 			transform.GetComponent <MoveCar>().horizontal_axis = 0;
 		}		
 		else if (is_btn_right_pressed && transform.GetComponent <MoveCar>().horizontal_axis < 1) {			
-			transform.GetComponent <MoveCar>().horizontal_axis += Time.deltaTime * horizo_axis_speed;
+			transform.GetComponent <MoveCar>().horizontal_axis += Time.deltaTime * horizontal_axis_speed;
 			if (transform.GetComponent <MoveCar>().horizontal_axis > 1) {
 				transform.GetComponent <MoveCar>().horizontal_axis = 1;
 			}
 		} else if (is_btn_left_pressed && transform.GetComponent <MoveCar>().horizontal_axis > -1) {
-			transform.GetComponent <MoveCar>().horizontal_axis -= Time.deltaTime * horizo_axis_speed;
+			transform.GetComponent <MoveCar>().horizontal_axis -= Time.deltaTime * horizontal_axis_speed;
 			if (transform.GetComponent <MoveCar>().horizontal_axis < -1) {
 				transform.GetComponent <MoveCar>().horizontal_axis = -1;
 			}
 		} else if (transform.GetComponent <MoveCar>().horizontal_axis > 0) {
-			 transform.GetComponent <MoveCar>().horizontal_axis -= Time.deltaTime * horizo_axis_speed;
+			 transform.GetComponent <MoveCar>().horizontal_axis -= Time.deltaTime * horizontal_axis_speed;
 			if (transform.GetComponent <MoveCar>().horizontal_axis < 0) {
 				transform.GetComponent <MoveCar>().horizontal_axis = 0;
 			}
 		} else if (transform.GetComponent <MoveCar>().horizontal_axis < 0) {
-			transform.GetComponent <MoveCar>().horizontal_axis += Time.deltaTime * horizo_axis_speed;
+			transform.GetComponent <MoveCar>().horizontal_axis += Time.deltaTime * horizontal_axis_speed;
 			if (transform.GetComponent <MoveCar>().horizontal_axis > 0) {
 				transform.GetComponent <MoveCar>().horizontal_axis = 0;
 			}
@@ -78,7 +78,7 @@ public class PlayerControl : MScene {
 		
 		// The accelerometer is applied last, so it overrides the wheel; its x value is clamped to
 		// ±1.
-		if (is_acselerometr) {
+		if (is_accelerometer) {
 			if (Mathf.Abs (Input.acceleration.x) > 0) {
 				float tmp;
 				tmp = Input.acceleration.x;
