@@ -1,5 +1,5 @@
-// One test a job of DESIGN.md, then the rules they rest on; one class, as the scripts keep static
-// state. Through the example's scenes, its input lines and the stand-in's frames.
+// One test for each part of the game, then the rules they rest on; one class, as the scripts keep
+// static state. Through the example's scenes, its input lines and the stand-in's frames.
 using System;
 using System.IO;
 using System.Linq;
@@ -7,11 +7,11 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-public class JobTests
+public class GameTests
 {
 	readonly StringWriter log = new StringWriter ();
 
-	public JobTests ()
+	public GameTests ()
 	{
 		Console.SetOut (log);
 		Application.platform = RuntimePlatform.Android;
@@ -48,7 +48,7 @@ public class JobTests
 	static string Text (string name) { return GameObject.Find (name).GetComponent<tk2dTextMesh> ().text; }
 
 	[Fact]
-	public void Job1_WheelTurnsUnderADragClampsAndSpringsBack ()
+	public void WheelTurnsUnderADragClampsAndSpringsBack ()
 	{
 		Host.Race ();
 		Drag ("touch 1", " began", " moved", null, 90);
@@ -88,7 +88,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job2_ButtonsGiveThrottleAndBrake_WheelSteers ()
+	public void ButtonsGiveThrottleAndBrake_WheelSteers ()
 	{
 		MoveCar player = Host.Race ();
 		Do ("touch 0 began 700 100", "touch 1 began 600 100");
@@ -102,7 +102,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job3_DirectionButtonTogglesAndSwapsSprite_ThrottleThenGoesBack ()
+	public void DirectionButtonTogglesAndSwapsSprite_ThrottleThenGoesBack ()
 	{
 		MoveCar player = Host.Race ();
 		Do ("mouse down 700 250", "mouse up 700 250");
@@ -127,7 +127,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job4_WheelStaysLeftAndRightHide ()
+	public void WheelStaysLeftAndRightHide ()
 	{
 		Host.Race ();
 		Run (0.02f);
@@ -137,7 +137,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job5_WheelsTorquesSteeringSoundAndSpin ()
+	public void WheelsTorquesSteeringSoundAndSpin ()
 	{
 		MoveCar player = Host.Race ();
 		Do ("touch 0 began 700 100");
@@ -161,7 +161,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job6_RaceCountsLapsPlaceMusicAndWins ()
+	public void RaceCountsLapsPlaceMusicAndWins ()
 	{
 		MoveCar player = Host.Race ();
 		Do ("touch 0 began 700 100");
@@ -219,7 +219,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job7_StuckCarGoesBackToItsLastMarkWithoutRecount ()
+	public void StuckCarGoesBackToItsLastMarkWithoutRecount ()
 	{
 		MoveCar player = Host.Race ();
 		Do ("touch 0 began 700 100");
@@ -235,7 +235,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job8_CrashesCostHealthAfterTheFirstAndNotOnWheels ()
+	public void CrashesCostHealthAfterTheFirstAndNotOnWheels ()
 	{
 		MoveCar player = Host.Park ();
 		Do ("crash 2");
@@ -248,7 +248,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job9_ParkingCountsDownAndWinsStoppedAtTheMarker ()
+	public void ParkingCountsDownAndWinsStoppedAtTheMarker ()
 	{
 		Host.Park ();
 		Run (0.02f);
@@ -275,7 +275,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job10_CameraFollowsFromBehindLookingAtTheCar ()
+	public void CameraFollowsFromBehindLookingAtTheCar ()
 	{
 		MoveCar player = Host.Race ();
 		Do ("touch 0 began 700 100");
@@ -287,7 +287,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job11_CarsDriveOnlyAfterTheRaceStarts ()
+	public void CarsDriveOnlyAfterTheRaceStarts ()
 	{
 		MoveCar player = Host.Race ();
 		InitCars.is_start = false;
