@@ -16,7 +16,7 @@ public class MButtonWheel : MUIComponent
 	private bool _enable = true;
 
 	/// <summary>
-	/// One and a half turns each way. PlayerControl divides angle_z by 540, so this limit maps to
+	/// One and a half turns each way. PlayerControl divides angle_z by it, so this limit maps to
 	/// full steering lock.
 	/// </summary>
 	public const float angle_z_limit = 540;
